@@ -7,8 +7,9 @@ namespace Tidiness.Classes.Converters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // True when every bit of the parameter flag is set in the bound value.
-            return ((Enum)value).HasFlag((Enum)parameter);
+            // True when the bound value is the parameter's member; HasFlag would hold for any value
+            // against a zero member such as Action.Move.
+            return value.Equals(parameter);
         }
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

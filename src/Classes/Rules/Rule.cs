@@ -3,6 +3,7 @@ namespace Tidiness.Classes.Rules
     using System;
     using System.IO;
     using System.Text.RegularExpressions;
+    using Directory = Tidiness.Classes.Directory;
 
     /// <summary>
     /// A tidy rule: a wildcard or regex expression matched against a file name, plus an action and
@@ -41,7 +42,7 @@ namespace Tidiness.Classes.Rules
             string pattern = Directory.ExpandVariables(expression);
 
             // Normalize wildcards to regular expressions.
-            if (ExpressionType == ExpressionType.Wildcards)
+            if (ExpressionType == ExpressionType.FileMask)
             {
                 // Anchors every alternative, so "*.txt|a?" becomes "^.*\.txt$|^a.?$" and must
                 // match the whole name, not a substring. '?' allows zero or one character.
