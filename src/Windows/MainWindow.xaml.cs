@@ -425,7 +425,7 @@ namespace Tidiness.Windows {
                         System.Windows.Threading.DispatcherPriority.ApplicationIdle
                     );
             };
-            wc.DownloadDataAsync(new Uri("http://updates.example/tidiness/"));
+            wc.DownloadDataAsync(new Uri(Constants.UpdatesUrl));
         }
         /// <summary>
         /// A manual check always reports its result.
