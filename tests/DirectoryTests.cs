@@ -73,6 +73,21 @@ namespace Tidiness.Tests
         }
 
         [Fact]
+        public void AFileAlreadyAtItsMoveTargetStaysThere()
+        {
+            Put("in", "Pictures", "old.jpg");
+            Rule rule = Rule(@"\.jpg$", Action.Move, In("in", "Pictures"));
+            rule.Overwriting = true;
+            Directory directory = Folder(rule);
+            directory.Recursively = true;
+
+            directory.CheckFiles();
+
+            Assert.True(File.Exists(In("in", "Pictures", "old.jpg")));
+            Assert.Empty(Notifications.Errors);
+        }
+
+        [Fact]
         public void AFileThatFailsIsReportedAndTheOthersGoOn()
         {
             Put("texts", "a.txt");

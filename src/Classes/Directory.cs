@@ -156,7 +156,7 @@ namespace Tidiness.Classes
 
                     lock (made)
                     {
-                        if (watcher != null)
+                        if (watcher != null && result != file)
                         {
                             made.Add(result);
                         }

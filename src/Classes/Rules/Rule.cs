@@ -76,6 +76,13 @@ namespace Tidiness.Classes.Rules
                     Directory.CreateIfNotExists(arg, false);
                     FileInfo file2 = new FileInfo(Path.Combine(arg, file.Name));
 
+                    // A file that already lies at its target stays there; on Windows two paths
+                    // that differ only in case are one file.
+                    if (string.Equals(file2.FullName, file.FullName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return path;
+                    }
+
                     // Deletes first because FileInfo.MoveTo throws when the target exists; without
                     // Overwriting an existing target makes the move throw.
                     if (Overwriting && file2.Exists)
