@@ -122,6 +122,25 @@ namespace Tidiness.Tests
         }
 
         [Fact]
+        public void TheWatcherOrdersAFileOnlyOnceItsWriterClosesIt()
+        {
+            App.Settings = new Variables.Settings();
+            using (Directory directory = Folder(Rule(@"\.txt$", Action.Move, In("texts"))))
+            {
+                directory.Refresh();
+                // Opened outside, then moved in, as on Linux the lock follows the open.
+                using (new FileStream(In("a.txt"), FileMode.Create, FileAccess.Write, FileShare.None))
+                {
+                    File.Move(In("a.txt"), In("in", "a.txt"));
+                    Thread.Sleep(500);
+                    Assert.False(File.Exists(In("texts", "a.txt")));
+                }
+                Assert.True(WaitFor(() => File.Exists(In("texts", "a.txt"))));
+                Assert.Empty(Notifications.Errors);
+            }
+        }
+
+        [Fact]
         public void RefreshCreatesTheFolderAndWatchesNothingWhileOrderDirectoriesIsOff()
         {
             App.Settings = new Variables.Settings();

@@ -6,6 +6,7 @@ namespace Tidiness.Classes
     using System.IO;
     using System.Text;
     using System.Text.RegularExpressions;
+    using System.Threading.Tasks;
     using System.Xml;
     using Rules;
     using Variables;
@@ -177,7 +178,13 @@ namespace Tidiness.Classes
             }
         }
 
-        private void CheckArrived (object sender, FileSystemEventArgs e)
+        /// <summary>
+        /// A file still being written is open without sharing, so the rules wait, a minute at
+        /// most, until it can be opened alone, while the watcher's other events go on. A file gone
+        /// by then is skipped, as its new name comes as Renamed, and so is any file once the
+        /// folder is no longer watched.
+        /// </summary>
+        private async void CheckArrived (object sender, FileSystemEventArgs e)
         {
             lock (made)
             {
@@ -187,7 +194,27 @@ namespace Tidiness.Classes
                 }
             }
 
-            CheckFile(e.FullPath);
+            for (int i = 0; i < 600 && File.Exists(e.FullPath); i++)
+            {
+                try
+                {
+                    new FileStream(e.FullPath, FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
+                    break;
+                }
+                catch (IOException)
+                {
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    break;
+                }
+                await Task.Delay(100);
+            }
+
+            if (sender == watcher && File.Exists(e.FullPath))
+            {
+                CheckFile(e.FullPath);
+            }
         }
 
         /// <summary>
