@@ -346,6 +346,8 @@ namespace Tidiness.Windows {
                 this.SaveDirectories();
                 // ikona v notifikační oblasti
                 this.notifyIcon.Hide();
+                // Shutdown vyvolá Closing, které se už nemá ptát znovu
+                this.Closing -= this.ClosingWindow;
                 // zavře aplikaci
                 Application.Current.Shutdown();
             }

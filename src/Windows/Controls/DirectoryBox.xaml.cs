@@ -15,7 +15,7 @@ namespace Tidiness.Windows.Controls
         public DirectoryBox()
         {
             InitializeComponent();
-            DataContext = this;
+            ((FrameworkElement)Content).DataContext = this;
         }
 
         private void UpdateSourceDirectory(object sender, KeyEventArgs e)
@@ -80,7 +80,7 @@ namespace Tidiness.Windows.Controls
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                e.Effects = DragDropEffects.Move;
+                e.Effects = DragDropEffects.Copy;
                 e.Handled = true;
             }
         }
@@ -109,14 +109,13 @@ namespace Tidiness.Windows.Controls
 
         public String Directory
         {
-            // Throws when no value was ever set, because the default value is null.
-            get { return GetValue(DirectoryProperty).ToString(); }
+            get { return (String)GetValue(DirectoryProperty); }
             set { SetValue(DirectoryProperty, value); }
         }
 
         public String ToolTip
         {
-            get { return GetValue(ToolTipProperty).ToString(); }
+            get { return (String)GetValue(ToolTipProperty); }
             set { SetValue(ToolTipProperty, value); }
         }
     }

@@ -115,8 +115,7 @@ namespace Tidiness.Windows.Controls
 
         public String Header
         {
-            // Throws if Header has never been set, because the value is null.
-            get { return GetValue(HeaderProperty).ToString(); }
+            get { return (String)GetValue(HeaderProperty); }
             set { SetValue(HeaderProperty, value); }
         }
 
