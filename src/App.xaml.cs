@@ -17,7 +17,7 @@ namespace Tidiness
         /// Named mutex shared across sessions of this app; requesting initial ownership here means
         /// only the first process to create it holds it.
         /// </summary>
-        Mutex mutex = new Mutex(true, "{D33594C4-4B95-4873-8554-0F50F61E1E34}");
+        Mutex mutex = new Mutex(true, Constants.Mutex);
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -43,7 +43,7 @@ namespace Tidiness
 
                 Settings = new Variables.Settings();
                 Settings.Load();
-                AutoStarted = e.Args.Any(s => s == "/autostart");
+                AutoStarted = e.Args.Any(s => s == Constants.AutoStartArg);
 
                 base.OnStartup(e);
             }
@@ -61,7 +61,7 @@ namespace Tidiness
 
             try
             {
-                DirectoryInfo dI = new DirectoryInfo("crashes");
+                DirectoryInfo dI = new DirectoryInfo(Constants.CrashesDirectory);
                 if (!dI.Exists)
                 {
                     dI.Create();
