@@ -363,26 +363,25 @@ namespace Tidiness.Windows {
         {
             // The request is asynchronous, and all results reach the user as notifications.
             WebClient wc = new WebClient();
-            wc.DownloadDataCompleted += (x, y) =>
+            wc.DownloadDataCompleted += (sender, e) =>
             {
-                if (y.Error != null)
+                if (e.Error != null)
                 {
                     // Notifications go through the dispatcher at ApplicationIdle priority, so they
                     // appear after pending UI work.
                     Application.Current.Dispatcher.Invoke(
-                        () => Notifications.Notifications.AddError("Nelze zjistit aktuálnost verze programu. " + y.Error.Message), // v případě chyby aplikace vrací message, ptž informačí okna nedosahují takové velikosti jako standardní
+                        () => Notifications.Notifications.AddError("Nelze zjistit aktuálnost verze programu. " + e.Error.Message), // v případě chyby aplikace vrací message, ptž informačí okna nedosahují takové velikosti jako standardní
                         System.Windows.Threading.DispatcherPriority.ApplicationIdle
                     );
                     return;
                 }
                 Variables.Group settings = App.Settings["General"];
-                bool upToDate = false;
+                bool newerFound = false;
                 // Each line is read as type|version|link. Trim removes a trailing '\r', so CRLF
                 // responses parse too.
-                string[] serverData = System.Text.Encoding.UTF8.GetString(y.Result).Split('\n');
+                string[] serverData = System.Text.Encoding.UTF8.GetString(e.Result).Split('\n');
                 foreach (string typeData in serverData)
                 {
-                    Action action = null;
                     if (!string.IsNullOrWhiteSpace(typeData))
                     {
                         string[] versionData = typeData.Trim().Split('|');
@@ -397,9 +396,9 @@ namespace Tidiness.Windows {
                                 // 1.2.5.
                                 if (serverVersion > Constants.Version)
                                 {
-                                    upToDate = true;
+                                    newerFound = true;
                                     Application.Current.Dispatcher.Invoke(
-                                        action ?? (action = () => Notifications.Notifications.AddInformation(
+                                        () => Notifications.Notifications.AddInformation(
                                             "K dispozici je nová " + type.ToString().ToLower() + " verze " + serverVersion.ToString(type) + "."
                                         ).Clicked += n =>
                                         {
@@ -410,7 +409,7 @@ namespace Tidiness.Windows {
                                             if (Uri.TryCreate(versionData[2], UriKind.Absolute, out link)
                                                 && (link.Scheme == Uri.UriSchemeHttp || link.Scheme == Uri.UriSchemeHttps))
                                                 Process.Start(link.AbsoluteUri);
-                                        }),
+                                        },
                                         System.Windows.Threading.DispatcherPriority.ApplicationIdle
                                     );
                                 }
@@ -419,7 +418,7 @@ namespace Tidiness.Windows {
                 }
                 // The "up to date" message appears only when forceInfo is set and no newer version
                 // was announced.
-                if (forceInfo && !upToDate)
+                if (forceInfo && !newerFound)
                     Application.Current.Dispatcher.Invoke(
                         () => Notifications.Notifications.AddInformation(
                             "Vaše verze programu je aktuální."
