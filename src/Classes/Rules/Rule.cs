@@ -62,7 +62,7 @@ namespace Tidiness.Classes.Rules
 
             Regex regex = new Regex(pattern, CaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase);
             string arg = Directory.ExpandVariables(argument);
-            string path0;
+            string newPath;
 
             switch (Action)
             {
@@ -74,25 +74,25 @@ namespace Tidiness.Classes.Rules
                     }
 
                     Directory.CreateIfNotExists(arg, false);
-                    FileInfo file2 = new FileInfo(Path.Combine(arg, file.Name));
+                    FileInfo target = new FileInfo(Path.Combine(arg, file.Name));
 
                     // A file that already lies at its target stays there; on Windows two paths
                     // that differ only in case are one file.
-                    if (string.Equals(file2.FullName, file.FullName, StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(target.FullName, file.FullName, StringComparison.OrdinalIgnoreCase))
                     {
                         return path;
                     }
 
                     // Deletes first because FileInfo.MoveTo throws when the target exists; without
                     // Overwriting an existing target makes the move throw.
-                    if (Overwriting && file2.Exists)
+                    if (Overwriting && target.Exists)
                     {
-                        file2.Delete();
+                        target.Delete();
                     }
 
-                    file.MoveTo(file2.FullName);
+                    file.MoveTo(target.FullName);
 
-                    return file2.FullName;
+                    return target.FullName;
 
                 case Action.Copy:
                     if (!regex.IsMatch(file.Name))
@@ -101,24 +101,24 @@ namespace Tidiness.Classes.Rules
                     }
 
                     Directory.CreateIfNotExists(arg, false);
-                    path0 = Path.Combine(arg, file.Name);
-                    file.CopyTo(path0, Overwriting);
+                    newPath = Path.Combine(arg, file.Name);
+                    file.CopyTo(newPath, Overwriting);
 
-                    return path0;
+                    return newPath;
 
                 case Action.Rename:
                     // Replace works on the name only; an unchanged name means no match, and the
                     // file is left in place.
-                    path0 = regex.Replace(file.Name, arg);
-                    if (file.Name == path0)
+                    newPath = regex.Replace(file.Name, arg);
+                    if (file.Name == newPath)
                     {
                         return null;
                     }
-                    path0 = Path.Combine(file.DirectoryName, path0);
+                    newPath = Path.Combine(file.DirectoryName, newPath);
                     // Stays in the same directory, so arg is not normalised as a path for Rename.
-                    file.MoveTo(path0);
+                    file.MoveTo(newPath);
 
-                    return path0;
+                    return newPath;
 
                 default:
                     throw new NotSupportedException();
