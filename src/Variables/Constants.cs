@@ -51,16 +51,16 @@ namespace Tidiness.Variables
             object[] attributes = asm.GetCustomAttributes(false);
             // Stops early once both values are found; an attribute missing from the assembly
             // leaves its field null.
-            foreach (object arg in attributes)
+            foreach (object attribute in attributes)
             {
-                if (arg is AssemblyTitleAttribute)
+                if (attribute is AssemblyTitleAttribute)
                 {
-                    ProgramName = ((AssemblyTitleAttribute)arg).Title;
+                    ProgramName = ((AssemblyTitleAttribute)attribute).Title;
                 }
                 else
-                if (arg is AssemblyCopyrightAttribute)
+                if (attribute is AssemblyCopyrightAttribute)
                 {
-                    Copyright = ((AssemblyCopyrightAttribute)arg).Copyright;
+                    Copyright = ((AssemblyCopyrightAttribute)attribute).Copyright;
                 }
 
                 if (!string.IsNullOrEmpty(Copyright) && !string.IsNullOrEmpty(ProgramName))
