@@ -37,9 +37,8 @@ namespace Tidiness.Windows.Controls
             {
                 // Text is treated as a single path, so multi-line text forms one path that will
                 // not exist.
-                String[] filesPath = new String[] { data.GetData(DataFormats.UnicodeText, true) as String };
-                files = filesPath;
-                if (filesPath[0] == null) { return; }
+                files = new String[] { data.GetData(DataFormats.UnicodeText, true) as String };
+                if (files[0] == null) { return; }
             }
             foreach (String directory in files)
             {
@@ -60,7 +59,7 @@ namespace Tidiness.Windows.Controls
                 // Setting the property bypasses the explicit binding's UpdateSource; the new value
                 // reaches the source only when the owner updates the binding.
                 Directory = dirInfo.FullName;
-            }, onlyFirst:(true));
+            }, onlyFirst: true);
         }
 
         private void PasteDirectory(object sender, DragEventArgs e)
